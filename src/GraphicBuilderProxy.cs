@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Microsoft.Practices.CompositeUI;
-using Microsoft.Practices.CompositeUI.Commands;
 using Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector.Plugin;
 using Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector.Plugin.Guard;
 using Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector.Properties;
@@ -100,7 +99,7 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
                     catch (Exception ex)
                     {
                         exception = ex;
-                        Logger.Instance.Trace("An exception was caught when calling BuilderCommands.ExecutePlugin, ex");
+                        Logger.Instance.Trace("An exception was caught when calling BuilderCommands.ExecutePlugin", ex);
                     }
                 }));
 
