@@ -2,6 +2,7 @@
 namespace Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Module.Designer
 {
     using System;
+    using System.IO;
     using System.Windows.Controls;
 
     /// <summary>
@@ -18,6 +19,49 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Module.Designer
         /// Gets the focused designer, or null when no graphic file is open
         /// </summary>
         Designer FocusedDesigner { get; }
+    }
+
+    /// <summary>
+    /// Keeps the focused designer, whose surface is shown in the builder's window
+    /// </summary>
+    public class DesignerContainerService : IDesignerContainerService
+    {
+        private readonly Panel surfaces;
+
+        public DesignerContainerService(Panel surfaces)
+        {
+            this.surfaces = surfaces;
+        }
+
+        public event EventHandler<DesignerContainerEventArgs> DesignerContainerCreated;
+
+        public Designer FocusedDesigner { get; private set; }
+
+        /// <summary>
+        /// Reads the graphic file into a new designer, announces it, shows its surface and focuses it
+        /// </summary>
+        public void Open(Uri fileUri, bool isReadOnly)
+        {
+            var designer = new Designer(new GraphicDocument(fileUri, File.ReadAllText(fileUri.LocalPath)), new DesignerMode(isReadOnly), new Grid());
+
+            var created = this.DesignerContainerCreated;
+            if (created != null)
+            {
+                created(this, new DesignerContainerEventArgs(new DesignerContainer(designer)));
+            }
+
+            this.surfaces.Children.Add(designer.Surface);
+            this.FocusedDesigner = designer;
+        }
+
+        /// <summary>
+        /// Removes the focused designer and its surface
+        /// </summary>
+        public void Close()
+        {
+            this.surfaces.Children.Remove(this.FocusedDesigner.Surface);
+            this.FocusedDesigner = null;
+        }
     }
 
     public class DesignerContainerEventArgs : EventArgs

@@ -37,6 +37,23 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.Main
         event EventHandler<MessageBufferEventArgs> MessageArrived;
     }
 
+    /// <summary>
+    /// Raises <see cref="MessageArrived"/> for each message posted to it
+    /// </summary>
+    public class iOSOBuilderService : IiOSOBuilderService
+    {
+        public event EventHandler<MessageBufferEventArgs> MessageArrived;
+
+        public void PostMessage(string message)
+        {
+            var arrived = this.MessageArrived;
+            if (arrived != null)
+            {
+                arrived(this, new MessageBufferEventArgs(message));
+            }
+        }
+    }
+
     public class MessageBufferEventArgs : EventArgs
     {
         public MessageBufferEventArgs(string message)
