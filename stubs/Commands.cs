@@ -41,10 +41,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Common.Commands
     {
         public SaveCommandArgs(Uri fileUri)
         {
-            this.FileUri = fileUri;
         }
-
-        public Uri FileUri { get; private set; }
     }
 
     /// <summary>
@@ -67,10 +64,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Common.Commands
     {
         public CloseCommandArgs(bool force)
         {
-            this.Force = force;
         }
-
-        public bool Force { get; private set; }
     }
 
     /// <summary>
@@ -81,15 +75,9 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Common.Commands
         public ImportCommandArgs(Uri fileUri, string extension, bool configurationMode)
         {
             this.FileUri = fileUri;
-            this.Extension = extension;
-            this.ConfigurationMode = configurationMode;
         }
 
         public Uri FileUri { get; private set; }
-
-        public string Extension { get; private set; }
-
-        public bool ConfigurationMode { get; private set; }
     }
 
     /// <summary>
@@ -100,11 +88,8 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Builder.Common.Commands
         public ExportCommandArgs(Uri fileUri, string extension)
         {
             this.FileUri = fileUri;
-            this.Extension = extension;
         }
 
         public Uri FileUri { get; private set; }
-
-        public string Extension { get; private set; }
     }
 }

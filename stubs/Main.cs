@@ -71,19 +71,7 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.Main
     {
         public ProjectEntity(string project, string station, string user, bool isCurrentProject)
         {
-            this.Project = project;
-            this.Station = station;
-            this.User = user;
-            this.IsCurrentProject = isCurrentProject;
         }
-
-        public string Project { get; private set; }
-
-        public string Station { get; private set; }
-
-        public string User { get; private set; }
-
-        public bool IsCurrentProject { get; private set; }
     }
 }
 
