@@ -80,13 +80,15 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
             };
             try
             {
-                // Failures here and in CreateInstanceAndUnwrap are logged and rethrown, leaving
-                // appDomainIsCreated false, so the next call tries the whole setup again.
+                // Failures here and in CreateInstanceAndUnwrap are logged, the created domain is
+                // unloaded and the failure rethrown, leaving appDomainIsCreated false, so the next
+                // call tries the whole setup again.
                 this.appDomain = AppDomain.CreateDomain("Graphic Builder AppDomain", null, this.domainSetup, new PermissionSet(PermissionState.Unrestricted), new StrongName[0]);
                 Logger.Instance.Trace("Created Graphic Builder AppDomain");
 
-                // The handler is added each time setup runs; after CloseBuilder and a later call,
-                // the current domain holds one more subscription per setup.
+                // The handler is removed before it is added, so a setup after CloseBuilder or a
+                // failed setup leaves the current domain with one subscription.
+                AppDomain.CurrentDomain.AssemblyResolve -= this.OnAssemblyResolve;
                 AppDomain.CurrentDomain.AssemblyResolve += this.OnAssemblyResolve;
 
                 // The proxy type is loaded in the new domain by this assembly's full name;
@@ -99,6 +101,12 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
             catch (Exception e)
             {
                 Logger.Instance.Error("Failed to set up proxy", e);
+                if (this.appDomain != null)
+                {
+                    AppDomain.Unload(this.appDomain);
+                    this.appDomain = null;
+                }
+
                 throw;
             }
             
@@ -389,8 +397,9 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
 
                 if (this.appDomain != null)
                 {
-                    // Only the reference and flag are cleared; the domain is not unloaded here,
-                    // and the next command builds a fresh domain and proxy.
+                    // The domain is unloaded with the closed builder in it, and the next command
+                    // builds a fresh domain and proxy.
+                    AppDomain.Unload(this.appDomain);
                     this.appDomain = null;
                     this.appDomainIsCreated = false;
                 }
