@@ -147,7 +147,7 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
 
             // Messages from an earlier operation are dropped, so GetWindowMessageText reports only
             // this one.
-            windowTextMessages.Clear();
+            lock (windowTextMessages) windowTextMessages.Clear();
 
             Checks.MeetThisCondition(
                 Checks.IsValidFileUri(
@@ -229,7 +229,7 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
         {
             Logger.Instance.Trace("Enter SaveGraphicFile");
 
-            windowTextMessages.Clear();
+            lock (windowTextMessages) windowTextMessages.Clear();
 
             if (!isBuilderRunning)
                 return;
@@ -290,7 +290,7 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
         {
             Logger.Instance.Trace("Enter SaveGraphicFileAs");
 
-            windowTextMessages.Clear();
+            lock (windowTextMessages) windowTextMessages.Clear();
 
             if (!isBuilderRunning)
                 return;
@@ -529,7 +529,7 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
         {
             Logger.Instance.Trace("Enter CloseBuilder");
 
-            windowTextMessages.Clear();
+            lock (windowTextMessages) windowTextMessages.Clear();
 
             if (!isBuilderRunning) 
                 return;
@@ -554,7 +554,11 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
                             DesignerContainerService.DesignerContainerCreated -= designerContainerService_DesignerContainerCreated;
                         }
 
-                        iosoBuilderService.MessageArrived -= iosoBuilderService_MessageArrived;
+                        if (iosoBuilderService != null)
+                        {
+                            iosoBuilderService.MessageArrived -= iosoBuilderService_MessageArrived;
+                        }
+
                         builderShell.MainWindow.Close();
                     }
                     catch (Exception ex)
@@ -573,9 +577,11 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
             // Blocks until the window's Closed event has fired. A Closing handler elsewhere that
             // cancels would leave this waiting forever.
             builderShellThreadSyncObjClose.WaitOne();
-            // After this the proxy cannot start the builder again: RunBuilder makes a new shell,
-            // but designerContainerService still points to the old one.
+            // The old shell's designer service is dropped and user closes are refused again, so
+            // RunBuilder can start a new shell on this proxy.
             isBuilderRunning = false;
+            designerContainerService = null;
+            canClose = false;
 
             Logger.Instance.Trace("Exit CloseBuilder");
         }
@@ -719,14 +725,17 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
             // skipped. The list is emptied after reading, so each message is returned once.
             StringBuilder message = new StringBuilder();
 
-            windowTextMessages.All(
-                s =>
-                {
-                    message.Append(s);
-                    return true;
-                });
+            lock (windowTextMessages)
+            {
+                windowTextMessages.All(
+                    s =>
+                    {
+                        message.Append(s);
+                        return true;
+                    });
 
-            windowTextMessages.Clear();
+                windowTextMessages.Clear();
+            }
 
             return message.ToString();
         }
@@ -1043,11 +1052,11 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
 
         /// <summary>
         /// Raised by the builder, presumably on its UI thread, while callers read and clear the
-        /// same unsynchronised list from their own thread.
+        /// same list from their own thread, so every use of the list locks it.
         /// </summary>
         void iosoBuilderService_MessageArrived(object sender, MessageBufferEventArgs args)
         {
-            windowTextMessages.Add(args.Message);
+            lock (windowTextMessages) windowTextMessages.Add(args.Message);
         }
         #endregion
     }
