@@ -621,8 +621,8 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
                 {
                     // importFileName must be an absolute path, because new Uri throws on a
                     // relative one, and that exception is rethrown to the caller.
-                    Uri settingsPath = new Uri(importFileName);
-                    ImportCommandArgs settings = new ImportCommandArgs(settingsPath,
+                    Uri importFilePath = new Uri(importFileName);
+                    ImportCommandArgs settings = new ImportCommandArgs(importFilePath,
                                System.IO.Path.GetExtension(importFileName),
                                true);
 
