@@ -1042,12 +1042,11 @@ namespace Welbetor.IA.iPCS.CENTUMVP.HIS.Graphic.Builder.BuilderConnector
 
             var projectEntity = new ProjectEntity(projectName, stationName, username, isCurrentProject);
 #pragma warning disable 612, 618
-            var openCommandArgs = new OpenCommandArgs(new Uri(Path.GetFullPath(graphicFile)))
+            return new OpenCommandArgs(new Uri(Path.GetFullPath(graphicFile)))
             {
                 Tag = projectEntity
             };
 #pragma warning restore 612, 618
-            return openCommandArgs;
         }
 
         /// <summary>
